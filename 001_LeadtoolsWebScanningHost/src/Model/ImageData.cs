@@ -1,0 +1,79 @@
+namespace Leadtools.WebScanning.Host.Model
+{
+    /// <summary>
+    /// Defines JSON object that represents the image
+    /// </summary>
+    public class ImageData
+    {
+        /// <summary>
+        /// Front Image Height
+        /// </summary>
+        public int FImageHeight { get; set; }
+
+        /// <summary>
+        /// Front Image Width
+        /// </summary>
+        public int FImageWidth { get; set; }
+
+        /// <summary>
+        /// Front Image Horizontal Resolution
+        /// </summary>
+		public float FHorizontalResoultion { get; set; }
+
+        /// <summary>
+        /// Front Image Vertical Resolution
+        /// </summary>
+		public float FVerticalResolution { get; set; }
+
+        /// <summary>
+        /// Rear Image Height
+        /// </summary>
+		public int RImageHeight { get; set; }
+
+        /// <summary>
+        /// Rear image Width
+        /// </summary>
+		public int RImageWidth { get; set; }
+
+        /// <summary>
+        /// Rear Image Horizontal Resolution
+        /// </summary>
+		public float RHorizontalResoultion { get; set; }
+
+        /// <summary>
+        /// Rear Image Vertical Resolution
+        /// </summary>
+		public float RVerticalResolution { get; set; }
+
+        /// <summary>
+        /// Contains Front image data
+        /// </summary>
+		public byte[] FrontImageData { get; set; }
+
+        /// <summary>
+        /// Contains Rear Image Data
+        /// </summary>
+		public byte[] RearImageData { get; set; }
+
+        /// <summary>
+        /// Indicates whether an error occurred while reading the micr
+        /// </summary>
+        public bool ErrorInMicr { get; set; }
+
+        /// <summary>
+        /// Micr Confidence Level
+        /// </summary>
+		public int MicrConfidence
+        {
+            get
+            {
+                return string.IsNullOrEmpty(Micr) || Micr.Length <= 0 || Micr.Length > 128 || ErrorInMicr ? 0 : 100;
+            }
+        }
+
+        /// <summary>
+        /// Contains micr string for an image
+        /// </summary>
+        public string Micr { get; set; }
+    }
+}
