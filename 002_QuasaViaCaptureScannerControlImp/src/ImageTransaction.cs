@@ -1,4 +1,7 @@
 using Leadtools;
+using Leadtools.Codecs;
+using Leadtools.WebScanning.Host.Model;
+using System.IO;
 
 namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
 {
@@ -8,5 +11,36 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
         public RasterImage RearImage { get; set; }
         public string Micr { get; set; }
         public int MicrConfidence { get; set; }
+
+        /// <summary>
+        /// The cheque's images encoded in the given format and bits per pixel
+        /// </summary>
+        public ImageData ToImageData(RasterImageFormat format, int bpp)
+        {
+            return new ImageData()
+            {
+                FImageWidth = FrontImage.Width,
+                FImageHeight = FrontImage.Height,
+                FHorizontalResoultion = FrontImage.XResolution,
+                FVerticalResolution = FrontImage.YResolution,
+                FrontImageData = Encode(FrontImage, format, bpp),
+                RearImageData = Encode(RearImage, format, bpp),
+                Micr = Micr
+            };
+        }
+
+        private static byte[] Encode(RasterImage image, RasterImageFormat format, int bpp)
+        {
+            if (image == null)
+            {
+                return null;
+            }
+            using (RasterCodecs codecs = new RasterCodecs())
+            using (MemoryStream stream = new MemoryStream())
+            {
+                codecs.Save(image, stream, format, bpp);
+                return stream.ToArray();
+            }
+        }
     }
 }

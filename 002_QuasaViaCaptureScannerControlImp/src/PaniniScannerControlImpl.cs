@@ -4,7 +4,7 @@ using System.Linq;
 
 using System.Windows.Forms;
 using Leadtools.Twain;
-using QuasaVia.Capture.DataContracts;
+using Leadtools.WebScanning.Host.DataContracts;
 using QuasaVia.Capture.ScannerControl.Interfaces;
 using QuasaVia.Capture.ScannerControl.Errors;
 
@@ -120,6 +120,7 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
                 isScanning = true;
 
                 twainSession.Acquire(TwainUserInterfaceFlags.None);
+                isScanning = false;
             }
         }
 
@@ -210,7 +211,7 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
             }
 
             ImageTransaction item = images[pageNumber];
-            ScannedItem scannedItem = new ScannedItem();
+            ScannedItem scannedItem = item.ToImageData((Leadtools.RasterImageFormat)rasterFormat, bpp).ToScannedItem();
             scannedItem.micr = item.Micr;
 
             return scannedItem;

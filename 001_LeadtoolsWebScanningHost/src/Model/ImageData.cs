@@ -1,3 +1,6 @@
+using Leadtools.WebScanning.Host.Custom;
+using Leadtools.WebScanning.Host.DataContracts;
+
 namespace Leadtools.WebScanning.Host.Model
 {
     /// <summary>
@@ -75,5 +78,22 @@ namespace Leadtools.WebScanning.Host.Model
         /// Contains micr string for an image
         /// </summary>
         public string Micr { get; set; }
+
+        /// <summary>
+        /// The cheque's images and MICR, a cheque image when the front is of a cheque's size
+        /// </summary>
+        public ScannedItem ToScannedItem()
+        {
+            float width = FImageWidth / FHorizontalResoultion;
+            float height = FImageHeight / FVerticalResolution;
+            return new ScannedItem()
+            {
+                frontImage = FrontImageData,
+                rearImage = RearImageData,
+                micr = Micr,
+                isCheckImage = width >= CommonConstants.MIN_CHECK_WIDTH_INCHES && width <= CommonConstants.MAX_CHECK_WIDTH_INCHES
+                    && height >= CommonConstants.MIN_CHECK_HEIGHT_INCHES && height <= CommonConstants.MAX_CHECK_HEIGHT_INCHES
+            };
+        }
     }
 }

@@ -1,0 +1,10 @@
+namespace Leadtools.WebScanning.Host.Custom
+{
+    /// <summary>
+    /// MICR font of the Panini Vision API
+    /// </summary>
+    public enum FontType : uint
+    {
+        MICR_CMC7 = 1,
+    }
+}
