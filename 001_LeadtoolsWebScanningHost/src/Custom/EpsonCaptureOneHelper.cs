@@ -457,6 +457,7 @@ namespace Leadtools.WebScanning.Host.Custom
         /// </summary>
         public void Cancel()
         {
+            datatransferComplete = true;
         }
         #endregion
 

@@ -479,7 +479,7 @@ namespace Leadtools.WebScanning.Host.Service
 
         private static FaultException<ScanError> Fail(int code, string message)
         {
-            return new FaultException<ScanError>(new ScanError { Code = code, Message = message }, message);
+            return new FaultException<ScanError>(new ScanError { Code = code, Message = message }, $"{code}: {message}");
         }
 
         private T OnUiThread<T>(Func<T> function)
