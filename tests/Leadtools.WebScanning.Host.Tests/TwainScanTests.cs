@@ -41,10 +41,10 @@ namespace Leadtools.WebScanning.Host.Tests
             Assert.Equal(new[] { CommonConstants.EPSON_DS770, CommonConstants.DOCUCAP }, sources.Select(s => s.Name).OrderBy(n => n, System.StringComparer.Ordinal));
             Assert.Equal(2, status.PagesCount);
             Assert.Null(status.Error);
-            Assert.Equal(new Size(1200, 560), Decoded(cheque.frontImage));
-            Assert.Equal(new Size(1200, 560), Decoded(cheque.rearImage));
+            Assert.Equal(new Size(600, 280), Decoded(cheque.frontImage));
+            Assert.Equal(new Size(600, 280), Decoded(cheque.rearImage));
             Assert.True(cheque.isCheckImage);
-            Assert.Equal(new Size(1700, 2200), Decoded(letter.frontImage));
+            Assert.Equal(new Size(850, 1100), Decoded(letter.frontImage));
             Assert.False(letter.isCheckImage);
             Assert.Equal(host.Serial("twain/" + CommonConstants.EPSON_DS770), cheque.scannerSerial);
             Assert.Equal(2, letter.scanCount);
