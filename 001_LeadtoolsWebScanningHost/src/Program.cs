@@ -25,6 +25,7 @@ namespace Leadtools.WebScanning.Host
             BasicConfigurator.Configure(LogManager.GetRepository(typeof(Program).Assembly));
 
             Form mainForm = new Form { ShowInTaskbar = false, WindowState = FormWindowState.Minimized };
+            // Creates the form's window, so the service can invoke calls on this thread before the loop runs.
             IntPtr handle = mainForm.Handle;
 
             using (WebServiceHost host = new WebServiceHost(new TwainScanningService(mainForm), new Uri(args.Length > 0 ? args[0] : DefaultBaseAddress)))

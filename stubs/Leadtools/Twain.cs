@@ -293,7 +293,7 @@ namespace Leadtools.Twain
         private static Bitmap Load(string file) => new Bitmap(new MemoryStream(File.ReadAllBytes(file)));
 
         // A cheque with no rear image file has a blank back.
-        internal static Bitmap Blank(Bitmap front)
+        private static Bitmap Blank(Bitmap front)
         {
             var blank = new Bitmap(front.Width, front.Height);
             using (Graphics g = Graphics.FromImage(blank)) g.Clear(Color.White);

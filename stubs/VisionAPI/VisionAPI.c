@@ -68,10 +68,10 @@ static int cheques(char **names, int max)
 
 static char *read_file(const char *name, long *length)
 {
-    char path[4096];
+    char path[4096], feeder[2048];
     char *data = NULL;
     FILE *f;
-    snprintf(path, sizeof path, "%s/%s", folder(path + 2048, 2048), name);
+    snprintf(path, sizeof path, "%s/%s", folder(feeder, sizeof feeder), name);
     *length = 0;
     if (!(f = fopen(path, "rb"))) return NULL;
     fseek(f, 0, SEEK_END);
