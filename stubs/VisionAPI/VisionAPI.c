@@ -5,12 +5,14 @@
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <dlfcn.h>
+#include <errno.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/mman.h>
+#include <time.h>
 #include <unistd.h>
 
 enum { EV_SORTER_CONNECTED = 0, EV_DOCUMENT_ACQUIRED = 2, EV_CODELINE_SCANNED = 3, EV_DEVICE_EXCEPTION = 6,
@@ -33,6 +35,8 @@ typedef struct { int32_t height, width, escapement, orientation, weight; uint8_t
 #define LOW_MEMORY_END 0x7FFF0000u
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+static pthread_cond_t taken = PTHREAD_COND_INITIALIZER;
+static uint32_t images_taken;
 static pthread_t feeder;
 static int feeding, stop_feeding;
 static unsigned int device_id, next_device_id = 1, state, device_error, api_error, engine;
@@ -151,6 +155,8 @@ static void *feed(void *unused)
     char *names[MAX_CHEQUES];
     int count = cheques(names, MAX_CHEQUES);
     uint32_t doc;
+    struct timespec deadline;
+    images_taken = 0;
     for (int i = 0; i < count; i++) {
         char stem[1024], file[1100], *front, *rear = NULL, *rear_file, *micr;
         long front_length, rear_length = 0, micr_length;
@@ -173,7 +179,13 @@ static void *feed(void *unused)
             post(EV_IMAGES_READY, (intptr_t)images_buffer(doc, front, front_length, rear, rear_length));
             free(front); free(rear); free(rear_file);
             post(EV_DOCUMENT_COMPLETE, doc);
-            usleep(100000);
+            /* The next cheque once the window has taken this one's images (a second at most): Mono's queue of
+             * posted messages keeps their order only while it stays short. */
+            clock_gettime(CLOCK_REALTIME, &deadline);
+            deadline.tv_sec++;
+            pthread_mutex_lock(&lock);
+            while (!stop_feeding && images_taken != doc && pthread_cond_timedwait(&taken, &lock, &deadline) != ETIMEDOUT) ;
+            pthread_mutex_unlock(&lock);
         }
         free(names[i]);
     }
@@ -185,7 +197,10 @@ static void *feed(void *unused)
 static void end_feeding(void)
 {
     if (!feeding) return;
+    pthread_mutex_lock(&lock);
     stop_feeding = 1;
+    pthread_cond_signal(&taken);
+    pthread_mutex_unlock(&lock);
     pthread_join(feeder, NULL);
     feeding = 0;
 }
@@ -316,6 +331,10 @@ int FreeTrack(unsigned int id, int direction) { return id == device_id; }
 int FreeImagesBuffer(ImagesStruct *images)
 {
     char *block = (char *)images->Images - sizeof(ImagesStruct) - sizeof(size_t);
+    pthread_mutex_lock(&lock);
+    images_taken = images->DocNumber;
+    pthread_cond_signal(&taken);
+    pthread_mutex_unlock(&lock);
     munmap(block, *(size_t *)block);
     return 1;
 }

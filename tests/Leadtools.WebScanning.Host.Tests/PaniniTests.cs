@@ -1,3 +1,4 @@
+using System.Linq;
 using Leadtools.WebScanning.Host.Custom;
 using Leadtools.WebScanning.Host.DataContracts;
 using Xunit;
@@ -8,7 +9,6 @@ namespace Leadtools.WebScanning.Host.Tests
     public class PaniniTests
     {
         private const string FirstMicr = "T123456789T 0001234567O 1001";
-        private const string SecondMicr = "T987654321T 7654321O 1002";
 
         private readonly HostFixture host;
 
@@ -19,25 +19,27 @@ namespace Leadtools.WebScanning.Host.Tests
             host.Load("twain/" + CommonConstants.PANINI_IDEAL, (HostFixture.Cheque, FirstMicr), (HostFixture.Cheque, null));
         }
 
+        private static int Width(byte[] image) => new System.Drawing.Bitmap(new System.IO.MemoryStream(image)).Width;
+
         [Theory]
         [InlineData(CommonConstants.PANINI_VISION_X)]
         [InlineData(CommonConstants.PANINI_IDEAL)]
-        public void TheVisionApiScansBothCheques(string source)
+        public void TheVisionApiScansEachChequeWithItsOwnMicr(string source)
         {
-            host.Load("VisionAPI", (HostFixture.Cheque, FirstMicr), (HostFixture.Cheque, SecondMicr));
+            // Cheques of two sizes, each with its own MICR line: more events than Mono's queue of posted messages first holds.
+            var cheques = Enumerable.Range(1, 8).Select(i => (i % 2 == 0 ? "business" : HostFixture.Cheque, $"T12345678{i}T 0001234567O 100{i}")).ToArray();
+            host.Load("VisionAPI", cheques);
             string id = host.Init(source);
 
             ScanStatus status = host.Scan(id);
-            ScannedItem first = host.Item(id, 1);
-            ScannedItem second = host.Item(id, 2);
+            ScannedItem[] items = Enumerable.Range(1, 8).Select(i => host.Item(id, i)).ToArray();
 
-            Assert.Equal(2, status.PagesCount);
-            Assert.Equal(FirstMicr, first.micr);
-            Assert.Equal(SecondMicr, second.micr);
-            Assert.NotEmpty(first.frontImage);
-            Assert.NotEmpty(second.rearImage);
-            Assert.True(first.isCheckImage);
-            Assert.Equal(host.Serial("VisionAPI"), first.scannerSerial);
+            Assert.Equal(8, status.PagesCount);
+            Assert.Equal(cheques.Select(c => c.Item2), items.Select(item => item.micr));
+            Assert.Equal(cheques.Select(c => c.Item1 == "business" ? 700 : 600), items.Select(item => Width(item.frontImage)));
+            Assert.Equal(cheques.Select(c => c.Item1 == "business" ? 700 : 600), items.Select(item => Width(item.rearImage)));
+            Assert.True(items[0].isCheckImage);
+            Assert.Equal(host.Serial("VisionAPI"), items[0].scannerSerial);
         }
 
         [Fact]
