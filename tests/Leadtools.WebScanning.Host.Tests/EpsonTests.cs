@@ -52,8 +52,10 @@ namespace Leadtools.WebScanning.Host.Tests
             Assert.Equal(CommonConstants.SMsgScannerNotInstalled, host.Status(id, isCaptureOne: true).Error.Message);
         }
 
-        [Fact]
-        public void AbortScanEndsTheScanUnderWay()
+        [Theory]
+        [InlineData("AbortScan")]
+        [InlineData("StopScan")]
+        public void StoppingEndsTheScanUnderWayAndTheNextScanRuns(string operation)
         {
             host.Load(Device, Enumerable.Repeat((HostFixture.Cheque, FirstMicr), 20).ToArray());
             string id = host.Init(CommonConstants.EPSON_CAPTUREONE);
@@ -61,12 +63,18 @@ namespace Leadtools.WebScanning.Host.Tests
             host.Call<object>("AcquireImages", "id", id, "flags", 0, "userData", null, "isCaptureOne", true);
             Stopwatch watch = Stopwatch.StartNew();
 
-            host.Call<object>("AbortScan", "id", id, "userData", null, "isCaptureOne", true);
+            host.Call<object>(operation, "id", id, "userData", null, "isCaptureOne", true);
             ScanStatus status = host.WaitForScan(id, isCaptureOne: true);
+            long stopped = watch.ElapsedMilliseconds;
+            host.Call<object>("AcquireImages", "id", id, "flags", 0, "userData", null, "isCaptureOne", true);
+            ScanStatus next = host.WaitForScan(id, isCaptureOne: true);
 
             Assert.False(status.IsScanning);
-            Assert.True(watch.ElapsedMilliseconds < 3000, $"the scan ended after {watch.ElapsedMilliseconds} ms");
+            Assert.True(stopped < 3000, $"the scan ended after {stopped} ms");
             Assert.True(status.PagesCount < 20);
+            Assert.Null(next.Error);
+            Assert.False(next.IsScanning);
+            Assert.True(next.PagesCount > 0);
         }
     }
 }

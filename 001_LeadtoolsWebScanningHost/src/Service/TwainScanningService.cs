@@ -317,6 +317,12 @@ namespace Leadtools.WebScanning.Host.Service
             CheckSession(id);
             if (isCaptureOne)
             {
+                if (epsonScan != null && !epsonScan.IsCompleted)
+                {
+                    // Scan() closes the device itself once it ends.
+                    epsonHelper.Cancel();
+                    return;
+                }
                 epsonHelper?.Close();
                 epsonConnected = false;
                 return;
