@@ -1,5 +1,5 @@
 // Stand-in for Epson's bank driver (com.epson.bank.driver) for the TM-S1000: a simulated device over
-// SCANNER_FEEDER/<device name>/, each cheque <stem>.front.<ext>, optional <stem>.rear.<ext> and <stem>.micr,
+// SCANNER_FEEDER/<device name>/, each cheque <stem>.front.tif, optional <stem>.rear.tif and <stem>.micr,
 // fed in name order on the driver's own thread. Only the members the project calls.
 using System;
 using System.Collections.Generic;
@@ -98,7 +98,7 @@ namespace com.epson.bank.driver
             Directory.Exists(Folder("TM-S1000U")) ? ErrorCode.Success : ErrorCode.ErrNotConnected;
 
         private string[] Cheques() =>
-            Directory.GetFiles(folder, "*.front.*").OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            Directory.GetFiles(folder, "*.front.tif").OrderBy(f => f, StringComparer.Ordinal).ToArray();
 
         private ErrorCode Connected() => LastError == ErrorCode.Success ? ErrorCode.Success : ErrorCode.ErrNotConnected;
 
@@ -166,7 +166,7 @@ namespace com.epson.bank.driver
             string front;
             lock (fed) front = transaction >= 0 && transaction < fed.Count ? fed[transaction] : null;
             if (front == null) return null;
-            string stem = Path.GetFileName(front.Substring(0, front.LastIndexOf(".front.", StringComparison.Ordinal)));
+            string stem = Path.GetFileName(front.Substring(0, front.LastIndexOf(".front.tif", StringComparison.Ordinal)));
             return suffix == "front" ? front : Directory.GetFiles(folder, stem + suffix).FirstOrDefault();
         }
 
@@ -194,7 +194,7 @@ namespace com.epson.bank.driver
             string front = Fed(transaction, "front");
             if (front == null) return ErrorCode.ErrNoSuchNumInBuf;
             var frontImage = new Bitmap(new MemoryStream(File.ReadAllBytes(front)));
-            string rear = Fed(transaction, ".rear.*");
+            string rear = Fed(transaction, ".rear.tif");
             Bitmap image = face == ScanSide.Front ? frontImage : rear != null ? new Bitmap(new MemoryStream(File.ReadAllBytes(rear))) : Blank(frontImage);
             var data = new MemoryStream();
             image.Save(data, ImageFormat.Tiff);

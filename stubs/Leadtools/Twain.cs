@@ -1,5 +1,5 @@
 // Stand-in for LEADTOOLS TWAIN: a simulated data source manager over SCANNER_FEEDER/twain/,
-// one folder a source, each cheque <stem>.front.<ext>, optional <stem>.rear.<ext> and <stem>.micr.
+// one folder a source, each cheque <stem>.front.tif, optional <stem>.rear.tif and <stem>.micr.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -184,7 +184,7 @@ namespace Leadtools.Twain
         }
 
         private string[] Cheques() =>
-            Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.front.*").OrderBy(f => f, StringComparer.Ordinal).ToArray() : new string[0];
+            Directory.Exists(Folder) ? Directory.GetFiles(Folder, "*.front.tif").OrderBy(f => f, StringComparer.Ordinal).ToArray() : new string[0];
 
         private object Current(TwainCapabilityType type)
         {
@@ -278,14 +278,14 @@ namespace Leadtools.Twain
             bool duplex = EnableDuplexScanning;
             foreach (string front in Cheques())
             {
-                string stem = front.Substring(0, front.LastIndexOf(".front.", StringComparison.Ordinal));
+                string stem = front.Substring(0, front.LastIndexOf(".front.tif", StringComparison.Ordinal));
                 string micr = stem + ".micr";
-                string rear = Directory.GetFiles(Folder, Path.GetFileName(stem) + ".rear.*").FirstOrDefault();
+                string rear = stem + ".rear.tif";
                 Bitmap frontImage = Load(front);
                 currentMicr = File.Exists(micr) ? File.ReadAllText(micr).Trim() : null;
                 AcquirePage?.Invoke(this, new TwainAcquirePageEventArgs(new RasterImage(frontImage)));
                 currentMicr = null;
-                if (duplex) AcquirePage?.Invoke(this, new TwainAcquirePageEventArgs(new RasterImage(rear != null ? Load(rear) : Blank(frontImage))));
+                if (duplex) AcquirePage?.Invoke(this, new TwainAcquirePageEventArgs(new RasterImage(File.Exists(rear) ? Load(rear) : Blank(frontImage))));
             }
             return DialogResult.OK;
         }

@@ -1,6 +1,6 @@
 /* Stand-in for the Panini Vision API library (VisionAPI.dll): one simulated sorter over the folder
- * SCANNER_FEEDER/VisionAPI/, each cheque <stem>.front.<ext>, optional <stem>.rear.<ext> and <stem>.micr,
- * fed in name order. Events are posted as WM_PANINI messages into the window given to StartUp, through
+ * SCANNER_FEEDER/VisionAPI/, each cheque <stem>.front.tif, its <stem>.rear.tif (a sorter images both sides)
+ * and optional <stem>.micr, fed in name order. Events are posted as WM_PANINI messages into the window given to StartUp, through
  * Mono's System.Windows.Forms.XplatUI.PostMessage called with the Mono embedding API. */
 #define _GNU_SOURCE
 #include <dirent.h>
@@ -64,7 +64,7 @@ static int cheques(char **names, int max)
     struct dirent *entry;
     if (!dir) return -1;
     while ((entry = readdir(dir)) && count < max)
-        if (strstr(entry->d_name, ".front.")) names[count++] = strdup(entry->d_name);
+        if (strstr(entry->d_name, ".front.tif")) names[count++] = strdup(entry->d_name);
     closedir(dir);
     qsort(names, count, sizeof *names, compare_names);
     return count;
@@ -86,20 +86,6 @@ static char *read_file(const char *name, long *length)
     data[*length] = 0;
     fclose(f);
     return data;
-}
-
-/* The rear image file of a cheque stem, if any. */
-static char *rear_name(const char *stem)
-{
-    char path[4096], prefix[1024];
-    DIR *dir = opendir(folder(path, sizeof path));
-    char *found = NULL;
-    struct dirent *entry;
-    snprintf(prefix, sizeof prefix, "%s.rear.", stem);
-    while (dir && (entry = readdir(dir)) && !found)
-        if (!strncmp(entry->d_name, prefix, strlen(prefix))) found = strdup(entry->d_name);
-    if (dir) closedir(dir);
-    return found;
 }
 
 static void post(int event, intptr_t lparam)
@@ -158,11 +144,11 @@ static void *feed(void *unused)
     struct timespec deadline;
     images_taken = 0;
     for (int i = 0; i < count; i++) {
-        char stem[1024], file[1100], *front, *rear = NULL, *rear_file, *micr;
-        long front_length, rear_length = 0, micr_length;
+        char stem[1024], file[1100], *front, *rear, *micr;
+        long front_length, rear_length, micr_length;
         if (!stop_feeding) {
             doc = i + 1;
-            snprintf(stem, sizeof stem, "%.*s", (int)(strstr(names[i], ".front.") - names[i]), names[i]);
+            snprintf(stem, sizeof stem, "%.*s", (int)(strstr(names[i], ".front.tif") - names[i]), names[i]);
             post(EV_DOCUMENT_ACQUIRED, doc);
             if (micr_enabled) {
                 snprintf(file, sizeof file, "%s.micr", stem);
@@ -175,9 +161,10 @@ static void *feed(void *unused)
             }
             post(EV_SORTER_WARNING, doc);
             front = read_file(names[i], &front_length);
-            if ((rear_file = rear_name(stem))) rear = read_file(rear_file, &rear_length);
+            snprintf(file, sizeof file, "%s.rear.tif", stem);
+            rear = read_file(file, &rear_length);
             post(EV_IMAGES_READY, (intptr_t)images_buffer(doc, front, front_length, rear, rear_length));
-            free(front); free(rear); free(rear_file);
+            free(front); free(rear);
             post(EV_DOCUMENT_COMPLETE, doc);
             /* The next cheque once the window has taken this one's images (a second at most): Mono's queue of
              * posted messages keeps their order only while it stays short. */
