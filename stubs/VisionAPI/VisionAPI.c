@@ -1,7 +1,7 @@
 /* Stand-in for the Panini Vision API library (VisionAPI.dll): one simulated sorter over the folder
  * SCANNER_FEEDER/VisionAPI/, each cheque <stem>.front.tif, its <stem>.rear.tif (a sorter images both sides)
- * and optional <stem>.micr, fed in name order. Events are posted as WM_PANINI messages into the window given to StartUp, through
- * Mono's System.Windows.Forms.XplatUI.PostMessage called with the Mono embedding API. */
+ * and optional <stem>.micr, fed in name order. Events are posted as WM_PANINI messages into the window given to
+ * StartUp, through Mono's System.Windows.Forms.XplatUI.PostMessage called with the Mono embedding API. */
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <dlfcn.h>
