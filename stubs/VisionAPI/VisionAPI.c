@@ -13,7 +13,6 @@
 #include <string.h>
 #include <sys/mman.h>
 #include <time.h>
-#include <unistd.h>
 
 enum { EV_SORTER_CONNECTED = 0, EV_DOCUMENT_ACQUIRED = 2, EV_CODELINE_SCANNED = 3, EV_DEVICE_EXCEPTION = 6,
        EV_IMAGES_READY = 7, EV_DOCUMENT_COMPLETE = 9, EV_SORTER_ON_STANDBY = 10, EV_SORTER_WARNING = 12 };
