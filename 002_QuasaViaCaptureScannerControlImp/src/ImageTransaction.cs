@@ -1,11 +1,12 @@
 using Leadtools;
 using Leadtools.Codecs;
 using Leadtools.WebScanning.Host.Model;
+using System;
 using System.IO;
 
 namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
 {
-    public class ImageTransaction
+    public class ImageTransaction : IDisposable
     {
         public RasterImage FrontImage { get; set; }
         public RasterImage RearImage { get; set; }
@@ -27,6 +28,12 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
                 RearImageData = Encode(RearImage, format, bpp),
                 Micr = Micr
             };
+        }
+
+        public void Dispose()
+        {
+            FrontImage?.Dispose();
+            RearImage?.Dispose();
         }
 
         private static byte[] Encode(RasterImage image, RasterImageFormat format, int bpp)

@@ -115,12 +115,19 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
 
                 /// update images start
                 currentImage = new ImageTransaction();
+                images.ForEach(image => image.Dispose());
                 images = new List<ImageTransaction>();
                 frontPage = true;
                 isScanning = true;
 
-                twainSession.Acquire(TwainUserInterfaceFlags.None);
-                isScanning = false;
+                try
+                {
+                    twainSession.Acquire(TwainUserInterfaceFlags.None);
+                }
+                finally
+                {
+                    isScanning = false;
+                }
             }
         }
 

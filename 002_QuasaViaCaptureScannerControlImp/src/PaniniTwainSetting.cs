@@ -20,6 +20,9 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
         [DllImport(MEMORYLIB, ExactSpelling = true)]
         public static extern bool GlobalUnlock(IntPtr handle);
 
+        [DllImport(MEMORYLIB, ExactSpelling = true)]
+        public static extern IntPtr GlobalFree(IntPtr handle);
+
 
         public PaniniTwainSetting() : base()
         {
@@ -174,6 +177,7 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
                         ptr2 = GlobalLock(zero);
                         micr = Marshal.PtrToStringAnsi(ptr2);
                         GlobalUnlock(zero);
+                        GlobalFree(zero);
 
                         zero = IntPtr.Zero;
                         ptr2 = IntPtr.Zero;
@@ -185,12 +189,14 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
                         }
                     }
                 }
-
-                extraImageInfo.Dispose();
             }
             catch (Exception ex)
             {
                 logger.Error($"Micr read failed in TwainPaniniSetting.MicrCodeline: {ex.Message} - {ex.StackTrace}");
+            }
+            finally
+            {
+                extraImageInfo.Dispose();
             }
 
             return micr;
