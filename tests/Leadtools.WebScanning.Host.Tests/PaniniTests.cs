@@ -43,6 +43,18 @@ namespace Leadtools.WebScanning.Host.Tests
         }
 
         [Fact]
+        public void TheVisionApiDropsADocumentWithoutItsRearImageAndTheNextKeepsItsMicr()
+        {
+            host.Load("VisionAPI", (HostFixture.Cheque, "T123456781T 1"), (HostFixture.Letter, "T123456782T 2"), (HostFixture.Cheque, "T123456783T 3"));
+            string id = host.Init(CommonConstants.PANINI_VISION_X);
+
+            ScanStatus status = host.Scan(id);
+
+            Assert.Equal(2, status.PagesCount);
+            Assert.Equal("T123456783T 3", host.Item(id, 2).micr);
+        }
+
+        [Fact]
         public void TheVisionApiAsksForChequesWhenItsFeederIsEmpty()
         {
             host.Load("VisionAPI");
@@ -76,6 +88,20 @@ namespace Leadtools.WebScanning.Host.Tests
             Assert.NotEmpty(first.frontImage);
             Assert.NotEmpty(first.rearImage);
             Assert.Equal("", second.micr);
+        }
+
+        [Fact]
+        public void APaniniTwainScanThatFailsEndsWithItsError()
+        {
+            string id = host.Init(CommonConstants.PANINI_IDEAL);
+            host.Scan(id);
+            host.Call<object>("StopScan", "id", id, "userData", null, "isCaptureOne", false);
+
+            host.Call<object>("AcquireImages", "id", id, "flags", 0, "userData", null, "isCaptureOne", false);
+            ScanStatus status = host.WaitForScan(id);
+
+            Assert.False(status.IsScanning);
+            Assert.NotEqual("Success", status.Error.Message);
         }
     }
 }

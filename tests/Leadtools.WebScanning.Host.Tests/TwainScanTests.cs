@@ -70,6 +70,20 @@ namespace Leadtools.WebScanning.Host.Tests
         }
 
         [Fact]
+        public void AStoppedSourceIsNotReadyToScan()
+        {
+            string id = host.Init(CommonConstants.EPSON_DS770);
+            host.Scan(id);
+            host.Call<object>("StopScan", "id", id, "userData", null, "isCaptureOne", false);
+
+            bool available = host.Call<bool>("IsSourceAvailable", "id", id, "userData", null, "isCaptureOne", false);
+            host.Call<object>("AcquireImages", "id", id, "flags", 0, "userData", null, "isCaptureOne", false);
+
+            Assert.False(available);
+            Assert.Equal(CommonConstants.SMsgScannerNotReady, host.Status(id).Error.Message);
+        }
+
+        [Fact]
         public void PagesOutsideTheScanGiveNoItem()
         {
             string id = host.Init(CommonConstants.EPSON_DS770);

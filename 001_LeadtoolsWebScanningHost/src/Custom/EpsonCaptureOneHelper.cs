@@ -394,6 +394,7 @@ namespace Leadtools.WebScanning.Host.Custom
             Images = new List<ImageData>();
             Boolean bRet = false;
             datatransferComplete = false;
+            m_errErrorOccured = ErrorCode.Success;
             bool timeOut = false;
 
             // ESC/N SCNMICRFunctionContinuously(MFDevice.MF_EXEC)
@@ -412,6 +413,7 @@ namespace Leadtools.WebScanning.Host.Custom
                 var time = (DateTime.Now - start).TotalMilliseconds;
 
                 if (time >= ScanTimeout) { timeOut = true; break; }
+                if (m_errErrorOccured != ErrorCode.Success) { result = ScanResult.ScanErrored; break; }
             }
 
             if (timeOut) result = ScanResult.ScanTimeOut;
@@ -595,6 +597,7 @@ namespace Leadtools.WebScanning.Host.Custom
                         m_objmfDevice.SCNSetImageFormat(Format.Tiff);
                         m_errResultCode = m_objmfDevice.GetScanImage(iTransactionNumber, m_objmfScanFront);
                     }
+                    ErrorCode frontResult = m_errResultCode;
                     #endregion
 
                     #region Scan the back of the image
@@ -620,6 +623,13 @@ namespace Leadtools.WebScanning.Host.Custom
                         m_errResultCode = m_objmfDevice.GetScanImage(iTransactionNumber, m_objmfScanBack);
                     }
                     #endregion
+
+                    // Without both images of this cheque, the scan objects still hold a previous cheque's: the scan ends in error.
+                    if (!ErrorCode.Success.Equals(frontResult) || !ErrorCode.Success.Equals(m_errResultCode))
+                    {
+                        m_errErrorOccured = ErrorCode.Success.Equals(frontResult) ? m_errResultCode : frontResult;
+                        break;
+                    }
 
                     Images.Add(new ImageData()
                     {

@@ -33,7 +33,7 @@ namespace Leadtools.WebScanning.Host.Custom
         }
         public void WriteImage(string filename)
         {
-            FileStream fs = new FileStream(filename, FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+            FileStream fs = new FileStream(filename, FileMode.Create, System.IO.FileAccess.Write);
             BinaryWriter wr = new BinaryWriter(fs);
             wr.Write(this.GetBytes());
             wr.Flush();
@@ -99,7 +99,7 @@ namespace Leadtools.WebScanning.Host.Custom
         {
 
             CompressedImage img = this.CompImage[index];
-            FileStream fs = new FileStream(filename, FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+            FileStream fs = new FileStream(filename, FileMode.Create, System.IO.FileAccess.Write);
             BinaryWriter wr = new BinaryWriter(fs);
             wr.Write(img.GetBytes());
             wr.Flush();
@@ -136,7 +136,7 @@ namespace Leadtools.WebScanning.Host.Custom
 
                 i = Images;
 
-                for (int idx = 0; idx < 5; idx++)
+                for (int idx = 0; idx < c.Length; idx++)
                 {
                     c[idx] = (CompressedImage)Marshal.PtrToStructure(i, typeof(CompressedImage));
                     Marshal.DestroyStructure(i, typeof(CompressedImage));
@@ -171,7 +171,7 @@ namespace Leadtools.WebScanning.Host.Custom
         {
 
             CompressedImage img = this.CompImage[index];
-            FileStream fs = new FileStream(filename, FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+            FileStream fs = new FileStream(filename, FileMode.Create, System.IO.FileAccess.Write);
             BinaryWriter wr = new BinaryWriter(fs);
             wr.Write(img.GetBytes());
             wr.Flush();

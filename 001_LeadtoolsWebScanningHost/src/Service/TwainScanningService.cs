@@ -187,6 +187,10 @@ namespace Leadtools.WebScanning.Host.Service
                 {
                     Later(scannerControl.AcquireImages);
                 }
+                else if (twainChecks == null)
+                {
+                    error = new ScanError { Code = (int)ScannerError.ScannerNotReadyOrOnline, Message = CommonConstants.SMsgScannerNotReady };
+                }
                 else if (!twainChecks.IsFeederLoaded())
                 {
                     error = LoadChecksError();
@@ -195,6 +199,7 @@ namespace Leadtools.WebScanning.Host.Service
                 {
                     lock (pagesLock)
                     {
+                        pages.ForEach(page => page.Dispose());
                         pages = new List<ImageTransaction>();
                         rearExpected = false;
                     }
@@ -249,7 +254,9 @@ namespace Leadtools.WebScanning.Host.Service
             }
             if (scannerControl != null)
             {
-                return OnUiThread(scannerControl.GetStatus);
+                ScanStatus status = OnUiThread(scannerControl.GetStatus);
+                status.Error = error ?? status.Error;
+                return status;
             }
             lock (pagesLock)
             {
@@ -270,7 +277,7 @@ namespace Leadtools.WebScanning.Host.Service
             else if (paniniWindow != null)
             {
                 item = OnUiThread(() => paniniWindow.GetImageDataByIndex(pageNumber))?.ToScannedItem();
-                serial = paniniWindow.GetSerialNumber();
+                serial = OnUiThread(paniniWindow.GetSerialNumber);
             }
             else if (scannerControl != null)
             {
@@ -447,6 +454,7 @@ namespace Leadtools.WebScanning.Host.Service
             {
                 twainSession.Shutdown();
                 twainSession = null;
+                twainChecks = null;
                 isScanning = false;
             }
         }

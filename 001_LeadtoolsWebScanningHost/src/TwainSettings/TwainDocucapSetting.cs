@@ -25,7 +25,7 @@ namespace Leadtools.WebScanning.Host.TwainSettings
             logger.Info("Setting Docuscan Compression");
             config.SetOption(Twain.TwainCapabilityType.ICAP_COMPRESSION, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)5);
             logger.Info("Setting Docuscan Image Brightness");
-            config.SetOption(Twain.TwainCapabilityType.ICAP_BRIGHTNESS, Twain.TwainItemType.Uint32, (Twain.TwainCapabilityValue)0);
+            config.SetOption(Twain.TwainCapabilityType.ICAP_BRIGHTNESS, Twain.TwainItemType.Fix32, (Twain.TwainCapabilityValue)0);
             logger.Info("Setting Docuscan threshold slider to 115");
             config.SetOption(Twain.TwainCapabilityType.ICAP_THRESHOLD, Twain.TwainItemType.Fix32, "115");
 

@@ -228,7 +228,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
             if (deviceID != 0)
             {
                 Debug.WriteLine(string.Format("PaniniWindow::StartUp - Startup success! Device ID : {0}", this.deviceID));
-                StringBuilder sb = new StringBuilder();
+                StringBuilder sb = new StringBuilder(500);
                 PaniniApi.GetSerialNumber(this.deviceID, sb, 500);
                 serialNumber = sb.ToString();
                 if (string.IsNullOrEmpty(this.serialNumber))
@@ -253,6 +253,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
             {
                 logger.Debug(string.Format("Shutting down Panini Device {0}", this.deviceID));
                 PaniniApi.ShutDown(this.deviceID);
+                this.deviceID = 0;
             }
         }
         public void InitParameters()
@@ -295,6 +296,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
 
         public void AcquireImages()
         {
+            this.scanTimerCount = 0;
             this.scanTimer.Start();
         }
         public void StartFeeding()
@@ -324,6 +326,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
                 {
                     uint apiError = 0;
                     PaniniApi.GetApiError(ref apiError);
+                    sb = new StringBuilder(2500);
                     PaniniApi.GetApiErrorString(sb, 2500);
                     logger.Error(string.Format("StartFeeding for device ID {0} failed with error {1} - {2}", this.deviceID, apiError, sb.ToString()));
                 }
@@ -455,8 +458,9 @@ namespace Leadtools.WebScanning.Host.Service.UI
                     ret = ms.ToArray();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error(string.Format("Converting a Panini image to TIFF failed: {0}", ex.Message));
                 return null; ;
             }
             return (ret);
@@ -476,7 +480,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
         {
             uint documentId = 0;
             uint err = 0;
-            StringBuilder apiError = new StringBuilder();
+            StringBuilder apiError = new StringBuilder(200);
 
            switch (m.Msg)
             {
@@ -540,6 +544,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
                             }
                             else
                             {
+                                PaniniApi.GetApiErrorString(apiError, 200);
                                 string sError = apiError.ToString();
                                 if (sError != "Feeder Empty")
                                     logger.Error(string.Format("Device Exception: {0} - {1} - {2} - {3}", deviceID, m.LParam, err, apiError.ToString()));
@@ -554,16 +559,20 @@ namespace Leadtools.WebScanning.Host.Service.UI
 
                             Bitmap topBitmap = imageStruct.GetImage((int)ImageType.IMAGE_SUBSTRATE_FRONT);
                             Bitmap bottomBitmap = imageStruct.GetImage((int)ImageType.IMAGE_SUBSTRATE_REAR);
+                            string micr;
+                            lock (this)
+                            {
+                                // This document's codeline, taken even when the document is dropped, so the next ones keep theirs.
+                                micr = this.micrQueue.Count > 0 ? this.micrQueue.Dequeue() : "";
+                            }
 
                             if (topBitmap == null)
                             {
                                 logger.Info(string.Format("Front Image was null"));
-                                break;
                             }
                             else if(bottomBitmap == null)
                             {
                                 logger.Info(string.Format("Rear Image was null"));
-                                break;
                             }
 
                             else
@@ -587,9 +596,11 @@ namespace Leadtools.WebScanning.Host.Service.UI
 
                                     imageData.ErrorInMicr = false;
 
-                                    imageData.Micr = this.micrQueue.Dequeue();
+                                    imageData.Micr = micr;
                                 }
                             }
+                            topBitmap?.Dispose();
+                            bottomBitmap?.Dispose();
                             PaniniApi.FreeImagesBuffer(ref imageStruct);
                             break;
                         case (int)PaniniCallbackEvent.PANINI_EVENT_COMMITTED_TO_OUTPACKET:
