@@ -23,9 +23,9 @@ namespace Leadtools.WebScanning.Host.TwainSettings
                 logger.Info("Setting Adaptive Image File Format");
                 config.SetOption(Twain.TwainCapabilityType.ICAP_IMAGEFILEFORMAT, Twain.TwainItemType.Uint16,(Twain.TwainCapabilityValue) 0);
                 logger.Info("Setting Adaptive Image Pixel Type");
-                config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
+                config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, Twain.TwainCapabilityValue.PixelTypeBW);
                 logger.Info("Setting Adaptive Image Pixel Flavor");
-                config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELFLAVOR, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
+                config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELFLAVOR, Twain.TwainItemType.Uint16, Twain.TwainCapabilityValue.PixelFlavorChocolate);
                 logger.Info("Setting Adaptive Image AutomaticDeskew");
                 config.SetOption(Twain.TwainCapabilityType.ICAP_AUTOMATICDESKEW, Twain.TwainItemType.Bool, "true");
                 logger.Info("Setting Adaptive Image Compression");

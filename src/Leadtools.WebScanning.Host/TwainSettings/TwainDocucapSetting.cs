@@ -17,9 +17,9 @@ namespace Leadtools.WebScanning.Host.TwainSettings
             logger.Info("Setting Docuscan File format to TIFF");
             config.SetOption(Twain.TwainCapabilityType.ICAP_IMAGEFILEFORMAT, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
             logger.Info("Setting Docuscan Image Pixel Type");
-            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
+            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, Twain.TwainCapabilityValue.PixelTypeBW);
             logger.Info("Setting Docuscan Image Pixel Flavor");
-            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELFLAVOR, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
+            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELFLAVOR, Twain.TwainItemType.Uint16, Twain.TwainCapabilityValue.PixelFlavorChocolate);
             logger.Info("Setting Docuscan Image AutomaticDeskew");
             config.SetOption(Twain.TwainCapabilityType.ICAP_AUTOMATICDESKEW, Twain.TwainItemType.Bool, "true");
             logger.Info("Setting Docuscan Compression");

@@ -19,7 +19,7 @@ namespace Leadtools.WebScanning.Host.TwainSettings
                 logger.Info("Setting DS760 Border Detection");
                 config.SetOption(Twain.TwainCapabilityType.ICAP_AUTOMATICBORDERDETECTION, Twain.TwainItemType.Bool, "true");
                 logger.Info("Setting DS760 Image Pixel Type");
-                config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
+                config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, Twain.TwainCapabilityValue.PixelTypeBW);
                 logger.Info("Setting DS760 Image AutomaticDeskew");
                 config.SetOption(Twain.TwainCapabilityType.ICAP_AUTOMATICDESKEW, Twain.TwainItemType.Bool, "true");
                 logger.Info("Setting DS760 Compression");

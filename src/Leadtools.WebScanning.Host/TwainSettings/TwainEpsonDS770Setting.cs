@@ -27,7 +27,7 @@ namespace Leadtools.WebScanning.Host.TwainSettings
             logger.Info("Setting DS770 Duplex enabled");
             config.SetOption(Twain.TwainCapabilityType.CAP_DUPLEXENABLED, Twain.TwainItemType.Bool, "true");
             logger.Info("Setting DS770 Image Pixel Type");
-            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
+            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELTYPE, Twain.TwainItemType.Uint16, Twain.TwainCapabilityValue.PixelTypeBW);
             logger.Info("Setting DS770 Image AutomaticDeskew");
             config.SetOption(Twain.TwainCapabilityType.ICAP_AUTOMATICDESKEW, Twain.TwainItemType.Bool, "true");
             logger.Info("Setting DS770 for autosize legal");
@@ -41,7 +41,7 @@ namespace Leadtools.WebScanning.Host.TwainSettings
             logger.Info("Setting DS770 Image File Format");
             config.SetOption(Twain.TwainCapabilityType.ICAP_IMAGEFILEFORMAT, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
             logger.Info("Setting DS770 Image Pixel Flavor");
-            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELFLAVOR, Twain.TwainItemType.Uint16, (Twain.TwainCapabilityValue)0);
+            config.SetOption(Twain.TwainCapabilityType.ICAP_PIXELFLAVOR, Twain.TwainItemType.Uint16, Twain.TwainCapabilityValue.PixelFlavorChocolate);
             logger.Info("Setting DS770 Transfer Count");
             config.SetOption(Twain.TwainCapabilityType.XFERCOUNT, Twain.TwainItemType.Uint16, ((ushort)(0xFFFF)).ToString());
             logger.Info("Setting DS770 MicrEnabled");

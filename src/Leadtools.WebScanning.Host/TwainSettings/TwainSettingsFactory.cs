@@ -1,4 +1,5 @@
 using System;
+using Leadtools.WebScanning.Host.Custom;
 
 namespace Leadtools.WebScanning.Host.TwainSettings
 {
@@ -9,31 +10,31 @@ namespace Leadtools.WebScanning.Host.TwainSettings
             string name = sourceName.ToLower();
             TwainSettings twainSettings = null;
 
-            if (string.Equals(name, "adaptive", StringComparison.InvariantCultureIgnoreCase))
+            if (string.Equals(name, CommonConstants.SMARTSOURCE_ADAPTIVE, StringComparison.InvariantCultureIgnoreCase))
             {
                 twainSettings = new AdaptiveSettings();
             }
-            else if (string.Equals(name, "panini twain interfaceX", StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(name, CommonConstants.PANINI_VISION_X, StringComparison.InvariantCultureIgnoreCase))
             {
                 twainSettings = new PaniniSettings();
             }
-            else if (string.Equals(name, "Panini Twain Interface", StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(name, CommonConstants.PANINI_IDEAL, StringComparison.InvariantCultureIgnoreCase))
             {
                 twainSettings = new TwainPaniniIdealSetting();
             }
-            else if (string.Equals(name, "epson tm-s1000 twain2.0", StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(name, CommonConstants.EPSON_CAPTUREONE, StringComparison.InvariantCultureIgnoreCase))
             {
                 twainSettings = new TwainEsponTms1000Setting();
             }
-            else if (string.Equals(name, "epson ds-760-860", StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(name, CommonConstants.EPSON_DS760, StringComparison.InvariantCultureIgnoreCase))
             {
                 twainSettings = new TwainEpsonDS760Setting();
             }
-            else if (string.Equals(name, "EPSON DS-770", StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(name, CommonConstants.EPSON_DS770, StringComparison.InvariantCultureIgnoreCase))
             {
                 twainSettings = new TwainEpsonDS770Setting();
             }
-            else if (string.Equals(name, "docucap", StringComparison.InvariantCultureIgnoreCase))
+            else if (string.Equals(name, CommonConstants.DOCUCAP, StringComparison.InvariantCultureIgnoreCase))
             {
                 twainSettings = new TwainDocucapSetting();
             }

@@ -391,7 +391,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
                 if( isEmpty == 1 )
                 {
                     err.Code = 0;
-                    err.Message = string.Format("Please load the checks or documents in the scanner, scan again.");
+                    err.Message = CommonConstants.SMsgLoadChecksScanAgain;
                 }
                 else
                 {
