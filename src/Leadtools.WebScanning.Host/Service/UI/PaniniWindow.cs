@@ -36,7 +36,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
         Queue<string> micrQueue = new Queue<string>();
         bool scannedAtLeastOne = false;
         private LogFont lf;
-        System.Windows.Forms.Timer t = null;
+        System.Windows.Forms.Timer stopFeedingTimer = null;
         System.Windows.Forms.Timer scanTimer = new System.Windows.Forms.Timer();
         System.Windows.Forms.Timer isAvailableTimer = new System.Windows.Forms.Timer();
         public bool IsScanning { get; set; }
@@ -158,20 +158,19 @@ namespace Leadtools.WebScanning.Host.Service.UI
             return (val);
         }
 
-        private void OnTimerTick(object sender, EventArgs e)
+        private void OnStopFeedingTimerTick(object sender, EventArgs e)
         {
-            this.t.Stop();
-            DateTime now = DateTime.Now;
+            this.stopFeedingTimer.Stop();
             TimeSpan ts = new TimeSpan(DateTime.Now.Ticks - this.lastCheckComplete.Ticks);
             if( ts.TotalSeconds > 2.0 )
             {
                 logger.Debug(string.Format("StopFeeding Timer: There are {0} Panini images", this.images.Count));
                 this.TimerStopFeeding();
-                this.t = null;
+                this.stopFeedingTimer = null;
             }
             else
             {
-                this.t.Start();
+                this.stopFeedingTimer.Start();
             }
 
         }
@@ -183,7 +182,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
             PaniniApi.GetDeviceState(this.deviceID, ref state);
             if (state != DEV_STATE_ONLINE)
             {
-                if (this.scanTimerCount < DEV_STATE_LOCKED)
+                if (this.scanTimerCount < 10)
                 {
                     logger.Debug(string.Format("Scan Timer: Panini Device failed to be in online state. Current device state is {0}", state));
                     this.scanTimerCount++;
@@ -346,14 +345,13 @@ namespace Leadtools.WebScanning.Host.Service.UI
 
             logger.Debug(string.Format("StopFeeding for Panini Device {0} returned {1}", this.deviceID, ret));
 
-            t.Stop();
+            stopFeedingTimer.Stop();
 
             IsScanning = false;
         }
         public void StopFeeding()
         {
             logger.Debug(string.Format("Stopping feed for Panini Device {0}", this.deviceID));
-            uint state = 0;
             
             int ret = PaniniApi.StopFeeding(this.deviceID);
             
@@ -410,9 +408,9 @@ namespace Leadtools.WebScanning.Host.Service.UI
             
         }
 
-        public Leadtools.WebScanning.Host.Model.ImageData GetImageData(uint documentId)
+        public ImageData GetImageData(uint documentId)
         {
-            Leadtools.WebScanning.Host.Model.ImageData imageData = null;
+            ImageData imageData = null;
             PaniniImage pi = this.images.Find(x => x.DocumentId == documentId);
             if (pi != null)
             {
@@ -420,16 +418,16 @@ namespace Leadtools.WebScanning.Host.Service.UI
             }
             else
             {
-                pi = new PaniniImage() { DocumentId = documentId, DocumentImage = new Leadtools.WebScanning.Host.Model.ImageData() };
+                pi = new PaniniImage() { DocumentId = documentId, DocumentImage = new ImageData() };
                 imageData = pi.DocumentImage;
                 this.images.Add(pi);
             }
 
             return (imageData);
         }
-        public Leadtools.WebScanning.Host.Model.ImageData GetImageDataByIndex(int idx)
+        public ImageData GetImageDataByIndex(int idx)
         {
-            Leadtools.WebScanning.Host.Model.ImageData imageData = null;
+            ImageData imageData = null;
             int i = idx - 1;
             lock(this)
             {
@@ -461,7 +459,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
             catch (Exception ex)
             {
                 logger.Error(string.Format("Converting a Panini image to TIFF failed: {0}", ex.Message));
-                return null; ;
+                return null;
             }
             return (ret);
         }
@@ -539,7 +537,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
                                 if (PaniniApi.FreeTrack(this.deviceID, 1) == 0)
                                 {
                                     PaniniApi.GetApiErrorString(apiError, 200);
-                                    logger.Error(string.Format("There was an error while calling FreeTrack to clear a paper jam."));
+                                    logger.Error("There was an error while calling FreeTrack to clear a paper jam.");
                                 }
                             }
                             else
@@ -555,7 +553,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
                             logger.Debug(string.Format("Document {0} Image Ready", documentId));
 
                             IntPtr pStruct = m.LParam;
-                            Leadtools.WebScanning.Host.Custom.ImagesStruct imageStruct = (Leadtools.WebScanning.Host.Custom.ImagesStruct)Marshal.PtrToStructure(pStruct, typeof(Leadtools.WebScanning.Host.Custom.ImagesStruct));
+                            ImagesStruct imageStruct = (ImagesStruct)Marshal.PtrToStructure(pStruct, typeof(ImagesStruct));
 
                             Bitmap topBitmap = imageStruct.GetImage((int)ImageType.IMAGE_SUBSTRATE_FRONT);
                             Bitmap bottomBitmap = imageStruct.GetImage((int)ImageType.IMAGE_SUBSTRATE_REAR);
@@ -568,11 +566,11 @@ namespace Leadtools.WebScanning.Host.Service.UI
 
                             if (topBitmap == null)
                             {
-                                logger.Info(string.Format("Front Image was null"));
+                                logger.Info("Front Image was null");
                             }
                             else if(bottomBitmap == null)
                             {
-                                logger.Info(string.Format("Rear Image was null"));
+                                logger.Info("Rear Image was null");
                             }
 
                             else
@@ -580,7 +578,7 @@ namespace Leadtools.WebScanning.Host.Service.UI
                                 lock(this)
                                 {
 
-                                    Leadtools.WebScanning.Host.Model.ImageData imageData = this.GetImageData(documentId);
+                                    ImageData imageData = this.GetImageData(documentId);
                                     imageData.FrontImageData = ConvertImageToBytes(topBitmap);
                                     imageData.RearImageData = ConvertImageToBytes(bottomBitmap);
 
@@ -610,17 +608,17 @@ namespace Leadtools.WebScanning.Host.Service.UI
                             logger.Debug(string.Format("Document {0} is complete", documentId));
 
                             this.lastCheckComplete = DateTime.Now;
-                            if (this.t == null)
+                            if (this.stopFeedingTimer == null)
                             {
-                                this.t = new Timer();
-                                this.t.Interval = 1000;
-                                this.t.Tick += OnTimerTick;
-                                this.t.Start();
+                                this.stopFeedingTimer = new Timer();
+                                this.stopFeedingTimer.Interval = 1000;
+                                this.stopFeedingTimer.Tick += OnStopFeedingTimerTick;
+                                this.stopFeedingTimer.Start();
                             }
 
                             break;
                         case (int)PaniniCallbackEvent.PANINI_EVENT_SORTER_ON_STANDBY:
-                            logger.Debug(string.Format("Sorter is on standby"));
+                            logger.Debug("Sorter is on standby");
                             int isEmpty = 0;
                             PaniniApi.IsFeederEmpty(this.deviceID, ref isEmpty);
                             if (isEmpty != 0)
