@@ -59,23 +59,23 @@ namespace Leadtools.WebScanning.Host.Custom
         {
             get
             {
-                CompressedImage[] c;
-                IntPtr i;
-                c = new CompressedImage[5];
+                CompressedImage[] compressedImages;
+                IntPtr pointer;
+                compressedImages = new CompressedImage[5];
 
-                i = Images;
+                pointer = Images;
 
                 for (int idx = 0; idx < 5; idx++)
                 {
-                    c[idx] = (CompressedImage)Marshal.PtrToStructure(i, typeof(CompressedImage));
-                    Marshal.DestroyStructure(i, typeof(CompressedImage));
+                    compressedImages[idx] = (CompressedImage)Marshal.PtrToStructure(pointer, typeof(CompressedImage));
+                    Marshal.DestroyStructure(pointer, typeof(CompressedImage));
 
 
-                    i = i + Marshal.SizeOf(c[idx]);
+                    pointer = pointer + Marshal.SizeOf(compressedImages[idx]);
                 }
 
 
-                return c;
+                return compressedImages;
             }
         }
 
@@ -130,23 +130,23 @@ namespace Leadtools.WebScanning.Host.Custom
         {
             get
             {
-                CompressedImage[] c;
-                IntPtr i;
-                c = new CompressedImage[10];
+                CompressedImage[] compressedImages;
+                IntPtr pointer;
+                compressedImages = new CompressedImage[10];
 
-                i = Images;
+                pointer = Images;
 
-                for (int idx = 0; idx < c.Length; idx++)
+                for (int idx = 0; idx < compressedImages.Length; idx++)
                 {
-                    c[idx] = (CompressedImage)Marshal.PtrToStructure(i, typeof(CompressedImage));
-                    Marshal.DestroyStructure(i, typeof(CompressedImage));
+                    compressedImages[idx] = (CompressedImage)Marshal.PtrToStructure(pointer, typeof(CompressedImage));
+                    Marshal.DestroyStructure(pointer, typeof(CompressedImage));
 
 
-                    i = i + Marshal.SizeOf(c[idx]);
+                    pointer = pointer + Marshal.SizeOf(compressedImages[idx]);
                 }
 
 
-                return c;
+                return compressedImages;
             }
         }
 

@@ -153,8 +153,8 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
             string micr = "";
             micrConfidence = 0;
 
-            IntPtr zero = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
+            IntPtr handle = IntPtr.Zero;
+            IntPtr codeline = IntPtr.Zero;
             TwainExtraImageInformation extraImageInfo = new TwainExtraImageInformation(0x01);
             try
             {
@@ -171,16 +171,15 @@ namespace QuasaVia.Capture.ScannerControl.Implementations.PaniniScannerControl
                     object item = extraImageData.GetItem(0, 0);
                     if (item is uint)
                     {
-                        UIntPtr ptr3 = new UIntPtr((uint)item);
-                        zero = (IntPtr)(long)(ulong)ptr3;
+                        handle = new IntPtr((uint)item);
 
-                        ptr2 = GlobalLock(zero);
-                        micr = Marshal.PtrToStringAnsi(ptr2);
-                        GlobalUnlock(zero);
-                        GlobalFree(zero);
+                        codeline = GlobalLock(handle);
+                        micr = Marshal.PtrToStringAnsi(codeline);
+                        GlobalUnlock(handle);
+                        GlobalFree(handle);
 
-                        zero = IntPtr.Zero;
-                        ptr2 = IntPtr.Zero;
+                        handle = IntPtr.Zero;
+                        codeline = IntPtr.Zero;
 
                         micr = micr.Trim();
                         if (micr.Length > 0 && micr.Length <= 128 && !micr.Contains("!"))
